@@ -1,0 +1,69 @@
+using System.Security.Principal;
+using System.Web;
+using System.Windows;
+
+using Helpers;
+
+namespace BririTec {
+    internal sealed class Library {
+
+        #region Singleton
+
+        private static object syncObject = new object();
+        private static volatile Library instance;
+
+        private Library() {
+            this.language = new LanguageHelper("BririTec_", "BririTec", "it");
+
+            this.defaultNorvovanDataFormat = new NET.NorvovanDataFormat();
+
+            this.xmlNorvovanDataFormat = (NET.NorvovanDataFormat)(this.defaultNorvovanDataFormat.Clone());
+            this.xmlNorvovanDataFormat.TextData_Input_LineSeparator_SingleLineFeed = false;
+            this.xmlNorvovanDataFormat.TextData_Input_TrimSpace = false;
+            this.xmlNorvovanDataFormat.TextData_Output_LineSeparator_CrLf = false;
+            this.xmlNorvovanDataFormat.DocUrl_AntiCache = true;
+
+            //
+            // Per evitare questo errore in caso di server con certificato non valido:
+            //
+            // Non è possibile creare un canale per la comunicazione perché è identificata come non protetta.
+            //
+            // Vedere:
+            //
+            // http://msdn.microsoft.com/en-us/library/system.net.security.remotecertificatevalidationcallback.aspx
+            // http://connect.microsoft.com/VisualStudio/feedback/ViewFeedback.aspx?FeedbackID=575150&wa=wsignin1.0
+            //
+            System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, cert, chain, error) => true;
+        }
+
+        public static Library Instance {
+            get {
+                if (instance == null) {
+                    lock (syncObject) {
+                        if (instance == null) {
+                            instance = new Library();
+                        }
+						if (System.Windows.Application.Current == null)
+						{
+							new System.Windows.Application();
+						}
+                    }
+                }
+                return instance;
+            }
+        }
+
+        #endregion
+
+        #region Members
+
+        internal LanguageHelper language;
+
+        internal NET.NorvovanDataFormat defaultNorvovanDataFormat;
+        internal NET.NorvovanDataFormat xmlNorvovanDataFormat;
+
+        #endregion
+
+    }
+
+}
