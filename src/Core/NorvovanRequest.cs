@@ -40,7 +40,7 @@ namespace BririTec.Core
 			Reset();
 		}
 
-		internal NorvovanRequest(NorvovanBase norvovanBase) : base(norvovanBase.NorvovanContext, norvovanBase.NorvovanClient)
+		internal NorvovanRequest(NorvovanBase norvovanBase) : base((NorvovanContext)norvovanBase.NorvovanContext, (NorvovanClient)norvovanBase.NorvovanClient)
 		{
 			Reset();
 		}

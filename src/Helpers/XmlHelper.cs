@@ -88,6 +88,28 @@ namespace Helpers
         }
 
         /// <summary>
+        /// Tries to retrive the value of a node atrtibute through the overload of type T (string, Int32,
+        /// Boolean or DateTime). Returns a defined value in case of failure.
+        /// </summary>
+        /// <param name="node">Source node</param>
+        /// <param name="attrName">Attribute name</param>
+        /// <param name="defaultValue">Value to be returned in case of fauilure</param>
+        /// <returns>Value read if success, defaultValue otherwise</returns>
+        public static T TryGetAttributeValue<T>(this XmlNode node, string attrName, T defaultValue)
+        {
+            object value;
+            if (typeof(T) == typeof(Int32))
+                value = TryGetAttributeValue(node, attrName, (Int32)(object)defaultValue);
+            else if (typeof(T) == typeof(Boolean))
+                value = TryGetAttributeValue(node, attrName, (Boolean)(object)defaultValue);
+            else if (typeof(T) == typeof(DateTime))
+                value = TryGetAttributeValue(node, attrName, (DateTime)(object)defaultValue);
+            else
+                value = TryGetAttributeValue(node, attrName, (string)(object)defaultValue);
+            return (T)value;
+        }
+
+        /// <summary>
         /// Tries to retrive the value of a node atrtibute as an enumeration value. Returns a defined value in case of failure.
         /// </summary>
         /// <param name="node">Source node</param>

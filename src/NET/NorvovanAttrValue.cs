@@ -192,7 +192,7 @@ namespace BririTec.NET
         {
             get
             {
-                if (this.DataType == EnumNorvovanDataType.Undefined)
+                if (this.DataType == EnumNorvovanDataType.Unknown)
                 {
                     return true;
                 }

@@ -15,7 +15,7 @@ using System.Collections.Specialized;
 using Norvovan.Windows.Controls;
 using System.Globalization;
 using System.Web;
-using BririTec.Helpers;
+using Helpers;
 using System.Security.Cryptography;
 
 namespace BririTec.NET

@@ -1,7 +1,7 @@
 using System;
 using BririTec.Core;
 using BririTec.COM;
-using BririTec.Helpers;
+using Helpers;
 using System.Xml;
 using System.Runtime.InteropServices;
 

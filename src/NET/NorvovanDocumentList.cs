@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using BririTec.Core;
 using BririTec.COM;
-using BririTec.Helpers;
+using Helpers;
 using Newtonsoft.Json;
 using System.Runtime.InteropServices;
 

@@ -5,7 +5,7 @@ using System.Web;
 using System.Xml;
 using BririTec.COM;
 using BririTec.Core;
-using BririTec.Helpers;
+using Helpers;
 
 namespace BririTec.NET
 {

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 using BririTec.COM;
 using BririTec.Core;
-using BririTec.Helpers;
+using Helpers;
 
 namespace BririTec.NET
 {

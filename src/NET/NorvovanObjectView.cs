@@ -3,7 +3,7 @@ using System.Xml;
 
 using BririTec.COM;
 using BririTec.Core;
-using BririTec.Helpers;
+using Helpers;
 
 namespace BririTec.NET
 {

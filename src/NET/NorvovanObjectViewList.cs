@@ -7,8 +7,7 @@ using System.Runtime.InteropServices;
 using ADODB;
 
 using BririTec.COM;
-using BririTec.Helpers;
-using BririTec.Configuration;
+using Helpers;
 using BririTec.Core;
 
 namespace BririTec.NET

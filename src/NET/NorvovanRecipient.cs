@@ -5,8 +5,7 @@ using System.Windows.Forms;
 using ADODB;
 
 using BririTec.COM;
-using BririTec.Helpers;
-using BririTec.Configuration;
+using Helpers;
 using BririTec.Core;
 
 namespace BririTec.NET

@@ -1,7 +1,6 @@
 using System;
 
 
-using BririTec.Tool;
 
 namespace BririTec.NET
 {

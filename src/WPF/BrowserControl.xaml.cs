@@ -24,6 +24,7 @@ namespace BririTec.WPF
         private string navigatedUrl;
         private string lastNewWindowUrl;
         private string lastNewWindowTargetFrameName;
+        private object webBrowserApp;
 
 
         public BrowserControl()
@@ -179,6 +180,36 @@ namespace BririTec.WPF
 
             browserWindowNew = new BrowserWindow(norvovanClient, new Uri(url), false);
             browserWindowNew.Show();
+        }
+
+        internal delegate void NewWindowHandler(string url, int flags, string targetFrameName, ref object postData, string headers, ref bool processed);
+
+        /// <summary>
+        /// Joins handler to the NewWindow event (dispid 107) of DWebBrowserEvents on the browser's
+        /// IWebBrowser2, reached through the document's IServiceProvider (SID_SWebBrowserApp).
+        /// Returns that browser object, or null while there is no document.
+        /// </summary>
+        internal static object AttachNewWindowHandler(WebBrowser webBrowser, NewWindowHandler handler)
+        {
+            Guid sidWebBrowserApp = new Guid("0002DF05-0000-0000-C000-000000000046");
+            Guid iidWebBrowser2 = new Guid("D30C1661-CDAF-11D0-8A3E-00C04FC9E26E");
+            BririTec.Core.IServiceProvider serviceProvider = webBrowser.Document as BririTec.Core.IServiceProvider;
+            if (serviceProvider == null)
+            {
+                return null;
+            }
+            object webBrowserApp = serviceProvider.QueryService(ref sidWebBrowserApp, ref iidWebBrowser2);
+            ComEventsHelper.Combine(webBrowserApp, new Guid("EAB22AC2-30C1-11CF-A7EB-0000C05BAE0B"), 107, handler);
+            return webBrowserApp;
+        }
+
+        private void webBrowser_LoadCompleted(object sender, NavigationEventArgs e)
+        {
+            // The new-window event is joined once per control.
+            if (webBrowserApp == null)
+            {
+                webBrowserApp = AttachNewWindowHandler(webBrowser, OnWebBrowserNewWindow);
+            }
         }
 
         private void OnWebBrowserNewWindow2(ref object ppDisp, ref bool cancel)

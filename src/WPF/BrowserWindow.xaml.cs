@@ -25,6 +25,7 @@ namespace BririTec.WPF
 		private string navigatedUrl;
 		private string lastNewWindowUrl;
 		private string lastNewWindowTargetFrameName;
+		private object webBrowserApp;
 		private NET.NorvovanHtmlScriptEventInfo returnInfo;
 
 		internal BrowserWindow(NET.NorvovanClient norvovanClient, Uri targetUri, bool bStartup=true)
@@ -154,6 +155,15 @@ namespace BririTec.WPF
 			BrowserWindow browserWindowNew;
 			browserWindowNew = new BrowserWindow(norvovanClient, new Uri(url), false);
 			browserWindowNew.Show();
+		}
+
+		private void webBrowser_LoadCompleted(object sender, NavigationEventArgs e)
+		{
+			// The new-window event is joined once per window.
+			if (webBrowserApp == null)
+			{
+				webBrowserApp = BrowserControl.AttachNewWindowHandler(webBrowser, OnWebBrowserNewWindow);
+			}
 		}
 
 		private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
