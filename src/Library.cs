@@ -40,13 +40,13 @@ namespace BririTec {
             get {
                 if (instance == null) {
                     lock (syncObject) {
-                        if (instance == null) {
-                            instance = new Library();
-                        }
 						if (System.Windows.Application.Current == null)
 						{
 							new System.Windows.Application();
 						}
+                        if (instance == null) {
+                            instance = new Library();
+                        }
                     }
                 }
                 return instance;

@@ -58,9 +58,7 @@ namespace BririTec.Core
 				XmlNode el = requestElement.SelectSingleNode(name);
 				if (el != null)
 				{
-					// RemoveAll only empties the old element, so a repeated name leaves an empty
-					// element before the new one.
-					el.RemoveAll();
+					requestElement.RemoveChild(el);
 				}
 				
 				el = requestElement.AppendChild(XmlDoc.CreateElement(name));
@@ -110,7 +108,7 @@ namespace BririTec.Core
 				XmlNode el = requestElement.SelectSingleNode(name);
 				if (el != null)
 				{
-					el.RemoveAll();
+					requestElement.RemoveChild(el);
 				}
 				
 				el = requestElement.AppendChild(XmlDoc.CreateElement(name));

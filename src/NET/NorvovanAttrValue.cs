@@ -583,6 +583,8 @@ namespace BririTec.NET
                 {
                     this.columnName = columnName;
                 }
+                // Dynamic columns are named <type>_<IdAttr>, as "enum_12"; other names give 0.
+                int.TryParse(this.columnName.Substring(this.columnName.LastIndexOf('_') + 1), out this.idAttr);
 
                 if (attrName == null || attrName == String.Empty)
                 {

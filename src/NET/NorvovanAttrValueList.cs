@@ -66,11 +66,9 @@ namespace BririTec.NET
 				NorvovanAttrValue item = new NorvovanAttrValue(norvovanContext, norvovanClient);
 				result = (NorvovanResult)item.SetValue(dataType, attrName, columnName, attrValue, dataFormat);
 
-				// Every result is appended to GlobalResult, and again before the final return, so
-				// a successful call is recorded twice.
-				GlobalResult.Append(result);
 				if (result.HasErrors)
 				{
+					GlobalResult.Append(result);
 					return result;
 				}
 

@@ -606,7 +606,7 @@ namespace BririTec.NET
 			{
 				//	x < 0 means NO timeout limit.
 				if (value < 0)
-					limit_HttpRequest_Timeout_Millisecs = 0;
+					limit_HttpRequest_Timeout_Millisecs = System.Threading.Timeout.Infinite;
 				else
 					limit_HttpRequest_Timeout_Millisecs = value;
 			}
@@ -1558,7 +1558,7 @@ namespace BririTec.NET
 					return result;
 				}
 				req.Accept = "*/*";
-				req.ContentType = "multipart/form-data; boundary=" + header;
+				req.ContentType = "multipart/form-data; boundary=" + boundary;
 				req.ContentLength = contentLength;
 				req.Method = "POST";
 				req.KeepAlive = true;
@@ -1575,7 +1575,7 @@ namespace BririTec.NET
 				bool bUploadAborted = false;
 				int byteRead = 0;
 				var lastUploadProgressTickCount = new DateTime(2000, 1, 1);
-				var progressInterval = new TimeSpan(0, 0, 0, (int)Math.Floor(1000.0 / Limit_Upload_ProgressFrequency_Hertz));
+				var progressInterval = TimeSpan.FromMilliseconds(1000.0 / Limit_Upload_ProgressFrequency_Hertz);
 
 				// Open and read file by chunks, and perform Upload...
 				try
@@ -1634,6 +1634,7 @@ namespace BririTec.NET
 										if ((DateTime.Now - lastUploadProgressTickCount) > progressInterval)
 										{
 											uploadProgressHandler(progressPercentage, cumul, ref bUploadAborted);
+											lastUploadProgressTickCount = DateTime.Now;
 										}
 									}
 									if (bUploadAborted == true)

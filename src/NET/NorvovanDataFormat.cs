@@ -127,6 +127,10 @@ namespace BririTec.NET
                 srcFormat._recordset_Attribute_ColumnNameIs_LanguageLabel);
             dstFormat._recordset_Attribute_ColumnNameIs_ColumnName = (srcFormat == null ||
                 srcFormat._recordset_Attribute_ColumnNameIs_ColumnName);
+            dstFormat.Recordset_Attribute_ColumnVisibility_ShowHiddenColumn = (srcFormat != null &&
+                srcFormat.Recordset_Attribute_ColumnVisibility_ShowHiddenColumn);
+            dstFormat.Recordset_Document_ColumnVisibility_ShowColumn = (srcFormat != null &&
+                srcFormat.Recordset_Document_ColumnVisibility_ShowColumn);
 
             return dstFormat;
         }

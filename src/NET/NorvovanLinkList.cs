@@ -13,7 +13,7 @@ namespace BririTec.NET
     [Guid("C78E29A6-E2FD-47C2-808E-7D08568EE2A1")]
     [ComDefaultInterface(typeof(BririTec.COM.INorvovanLinkList))]
     [ClassInterface(ClassInterfaceType.None)]
-    public class NorvovanLinkList : BririTec.Core.NorvovanBase, BririTec.COM.INorvovanLinkList
+    public class NorvovanLinkList : BririTec.Core.NorvovanBase, BririTec.COM.INorvovanLinkList, BririTec.Core.INorvovanBaseList<BririTec.COM.INorvovanLink>
     {
         /// <summary>
         /// Items keep their insertion order. Positions used by GetItem and the order of recordset

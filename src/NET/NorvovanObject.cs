@@ -83,14 +83,14 @@ namespace BririTec.NET
             string mehtodName = "BririTec.NorvovanObject.GetObjectAttributes()";
             NorvovanResult result = new NorvovanResult();
 
-            Reset();
-
             try
             {
                 if (idObject == 0)
                 {
                     idObject = this.idObject;
                 }
+
+                Reset();
 
                 if (idObject <= 0)
                 {
@@ -313,9 +313,6 @@ namespace BririTec.NET
                     {
                         if (itemAttrValue.dataType == EnumNorvovanDataType.ObjectListType)
                         {
-                            NorvovanObjectViewList objectViewList = new NorvovanObjectViewList(norvovanContext, norvovanClient);
-                            objectViewList.attribute = attribute;
-
                             NorvovanObjectSelector objectSelector = new NorvovanObjectSelector(norvovanContext, norvovanClient);
 
                             objectSelector.SelectAttributeObjectList(this.IdObject, attribute);
@@ -324,8 +321,8 @@ namespace BririTec.NET
                             objectSelector.PageSize = 0;
                             objectSelector.GetPage(1);
 
-                            // The value becomes the selector's own list; the objectViewList built
-                            // above is never used.
+                            // The value becomes the selector's own list, which carries the attribute.
+                            objectSelector.objectViewList.attribute = attribute;
                             itemAttrValue.parsedValue = objectSelector.objectViewList;
                         }
                     }

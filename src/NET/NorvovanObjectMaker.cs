@@ -219,8 +219,6 @@ namespace BririTec.NET
                 }
 
                 result = (NorvovanResult)this.AttrValueList.SetAttrValue(columnName_attrName, attrValue, norvovanDataType);
-
-                this.globalResult.Append(result);
             }
             catch (Exception exception)
             {
@@ -925,7 +923,7 @@ namespace BririTec.NET
             // info object back, even when loading the list fails.
             e.Result = uploadInfo;
 
-            int sumDocUploadedSize, sumDocUploadedProgress;
+            int sumDocUploadedSize;
 
             NorvovanResult result;
 
@@ -974,7 +972,8 @@ namespace BririTec.NET
                     uploadInfo.currentUploadItem = (NorvovanUploadItem)this.uploadList.GetItem(i);
 
                     sumDocUploadedSize = uploadInfo.totalBytesUploaded;
-                    sumDocUploadedProgress = uploadInfo.totalUploadProgress;
+                    uploadInfo.currentBytesToUpload = (int)new FileInfo(uploadInfo.currentUploadItem.FilePath).Length;
+                    uploadInfo.currentBytesUploaded = 0;
 
                     // Start upload
                     result = this.backgroundUploader_UploadFile(uploadInfo);
@@ -991,11 +990,9 @@ namespace BririTec.NET
                     // whatever the progress callback added. For example, 1000 bytes done before
                     // and a 500-byte file gives 1500, however many progress calls there were.
                     uploadInfo.totalBytesUploaded = sumDocUploadedSize + uploadInfo.currentBytesToUpload;
-                    uploadInfo.totalUploadProgress = sumDocUploadedProgress + uploadInfo.currentBytesToUpload;
+                    uploadInfo.totalUploadProgress = (int)(Math.Floor(uploadInfo.totalBytesUploaded * 100d / uploadInfo.TotalBytes));
 
-                    // hasErrors is never reset inside the loop. Once one file fails, later files
-                    // that succeed are no longer added to totalFilesUploaded.
-                    if (hasErrors == false)
+                    if (result.HasErrors == false)
                     {
                         // Count number of uploaded docs
                         uploadInfo.totalFilesUploaded++;
@@ -1248,11 +1245,10 @@ namespace BririTec.NET
                         bool abortAll = false;
                         bAbort = false;
 
+                        // Sum of all files: byteUploaded counts this file's bytes so far.
+                        uploadInfo.totalBytesUploaded += byteUploaded - uploadInfo.currentBytesUploaded;
                         uploadInfo.currentBytesUploaded = byteUploaded;
                         uploadInfo.currentUploadProgress = progressPercentage;
-
-                        // Sum of all files
-                        uploadInfo.totalBytesUploaded += byteUploaded;
                         // Overall percentage is rounded down, for example 250 of 1000 total bytes
                         // gives 25. It is recomputed on every callback from the running byte
                         // total, not accumulated.

@@ -193,7 +193,7 @@ namespace BririTec.NET
                 {
                     viewXml = translationList[p];
                     String TranslatedTable = XmlHelper.TryGetAttributeValue(viewXml, "TranslatedTable", "");
-                    String TranslatedField = XmlHelper.TryGetAttributeValue(viewXml, "Config_Label", "");
+                    String TranslatedField = XmlHelper.TryGetAttributeValue(viewXml, "TranslatedField", "");
                     // Only Object_View label translations apply here. The keys are k1 = view id
                     // and k2 = column id.
                     if ((TranslatedTable == "Object_View") && (TranslatedField == "Config_Label"))
@@ -364,6 +364,7 @@ namespace BririTec.NET
                                     objectView.attrValueList.itemDictionary[col.ColumnName] = new NorvovanAttrValue(norvovanContext, norvovanClient)
                                     {
                                         attrName = col.AttrName,
+                                        idAttr = col.IdAttr,
                                         columnName = col.ColumnName,
                                         dataType = col.DataType,
                                         hidden = !col.Show,
@@ -396,6 +397,7 @@ namespace BririTec.NET
                                     objectView.attrValueList.itemDictionary[col.ColumnName] = new NorvovanAttrValue(norvovanContext, norvovanClient)
                                     {
                                         attrName = col.AttrName,
+                                        idAttr = col.IdAttr,
                                         columnName = col.ColumnName,
                                         dataType = col.DataType,
                                         hidden = !col.Show,

@@ -125,6 +125,7 @@ namespace BririTec.NET
             try
             {
                 attrValue.attrName = col.AttrName;
+                attrValue.idAttr = col.IdAttr;
                 attrValue.columnName = col.ColumnName;
                 attrValue.dataType = col.DataType;
                 attrValue.hidden = !col.Show;
@@ -192,8 +193,7 @@ namespace BririTec.NET
                         break;
 
                     case "eventtext":
-                        // This branch returns the Title value, not the eventText field.
-                        attrValue.originalValue = attrValue.parsedValue = this.Title;
+                        attrValue.originalValue = attrValue.parsedValue = this.EventText;
                         attrValue.dataType = EnumNorvovanDataType.LongTextType;
                         break;
 
@@ -354,14 +354,14 @@ namespace BririTec.NET
                     link.decoratedDataFileName = XmlHelper.TryGetAttributeValue(xmlLink, "DataFileName", "");
                     link.fileDescr = XmlHelper.TryGetAttributeValue(xmlLink, "FileDescr", "");
                     link.fileType = XmlHelper.TryGetAttributeValue(xmlLink, "FileType", "");
-                    link.idVersion = XmlHelper.TryGetAttributeValue(xmlLink, "FileType", 0);
-                    link.versionCounter = XmlHelper.TryGetAttributeValue(xmlLink, "FileType", 0);
-                    link.version = XmlHelper.TryGetAttributeValue(xmlLink, "FileType", 0);
-                    link.release = XmlHelper.TryGetAttributeValue(xmlLink, "FileType", 0);
-                    link.currentVersion = XmlHelper.TryGetAttributeValue(xmlLink, "FileType", 0);
+                    link.idVersion = XmlHelper.TryGetAttributeValue(xmlLink, "IdVersion", 0);
+                    link.versionCounter = XmlHelper.TryGetAttributeValue(xmlLink, "VersionCounter", 0);
+                    link.version = XmlHelper.TryGetAttributeValue(xmlLink, "Version", 0);
+                    link.release = XmlHelper.TryGetAttributeValue(xmlLink, "Release", 0);
+                    link.currentVersion = XmlHelper.TryGetAttributeValue(xmlLink, "CurrentVersion", 0);
                     link.md5 = XmlHelper.TryGetAttributeValue(xmlLink, "MD5", "");
-                    link.dateVersion = XmlHelper.TryGetAttributeValue(xmlLink, "FileType", this.NorvovanClient.Empty_DateTime);
-                    link.fileSize = XmlHelper.TryGetAttributeValue(xmlLink, "FileType", 0);
+                    link.dateVersion = XmlHelper.TryGetAttributeValue(xmlLink, "DateVersion", this.NorvovanClient.Empty_DateTime);
+                    link.fileSize = XmlHelper.TryGetAttributeValue(xmlLink, "FileSize", 0);
 
                     linkList.itemList.Add(link);
                 }
@@ -528,6 +528,10 @@ namespace BririTec.NET
                     case "title":
                         // break, unlike continue, lets the title reach the attribute mapping
                         // below, where the Title getter reads it.
+                        break;
+
+                    case "eventtext":
+                        this.eventText = attrValue;
                         break;
                 }
 

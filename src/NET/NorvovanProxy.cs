@@ -22,7 +22,7 @@ namespace BririTec.NET
         /// </summary>
         private WebProxy CustomProxy;
         /// <summary>
-        /// Stored here but never applied to a request by SetRequestProxy.
+        /// Applied to the custom proxy by SetRequestProxy.
         /// </summary>
         private ICredentials CustomProxyCredentials;
 
@@ -173,6 +173,7 @@ namespace BririTec.NET
                     case COM.EnumNorvovanProxyType.CustomProxy:
                         if (this.CustomProxy != null)
                         {
+                            this.CustomProxy.Credentials = this.CustomProxyCredentials;
                             req.Proxy = this.CustomProxy;
                         }
                         break;

@@ -11,7 +11,7 @@ namespace BririTec.NET
 	[System.Runtime.InteropServices.ClassInterface(System.Runtime.InteropServices.ClassInterfaceType.None)]
 	[System.Runtime.InteropServices.Guid("A738C981-A537-4BEA-9528-A969B0B4C027")]
 	[System.Runtime.InteropServices.ComDefaultInterface(typeof(COM.INorvovanRecipientList))]
-	public class NorvovanRecipientList : NorvovanBase, COM.INorvovanRecipientList
+	public class NorvovanRecipientList : NorvovanBase, COM.INorvovanRecipientList, INorvovanBaseList<COM.INorvovanRecipient>
 	{
 		internal List<COM.INorvovanRecipient> itemList;
 
