@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using BririTec.COM;
 using BririTec.Core;
 using BririTec.NET;
@@ -17,13 +18,37 @@ namespace BririTec.Tests
 
 		private static string Start()
 		{
+			var server = new NorvovanServer.NorvovanServer();
+			server.Start(FreePort());
+			return server.BaseUrl;
+		}
+
+		private static int FreePort()
+		{
 			var probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
-			var server = new NorvovanServer.NorvovanServer();
-			server.Start(port);
-			return server.BaseUrl;
+			return port;
+		}
+
+		/// <summary>A request to a listener that answers it once with the text.</summary>
+		internal static HttpWebRequest Answering(string text)
+		{
+			string url = "http://127.0.0.1:" + FreePort() + "/";
+			var listener = new HttpListener();
+			listener.Prefixes.Add(url);
+			listener.Start();
+			listener.BeginGetContext(pending =>
+			{
+				HttpListenerContext context = listener.EndGetContext(pending);
+				byte[] body = Encoding.UTF8.GetBytes(text);
+				context.Response.ContentLength64 = body.Length;
+				context.Response.OutputStream.Write(body, 0, body.Length);
+				context.Response.Close();
+				listener.Close();
+			}, null);
+			return (HttpWebRequest)WebRequest.Create(url + "ICFilter/Answer");
 		}
 
 		/// <summary>A new context's client, logged in as the user through the code behind the licence check.</summary>
