@@ -88,7 +88,7 @@ namespace NorvovanServer
 				{ "Classes_Items", (p, s) => Select(Join(Table("Classes"), WorkflowName), p) },
 				{ "AttrEnumValues_Items", AttrEnumValuesItems },
 				{ "Statuses_Items", (p, s) => Select(Table("Statuses"), p, "IdWorkflow") },
-				{ "Subjects_Items", (p, s) => Select(Table("Subjects"), p) },
+				{ "Subjects_Items", (p, s) => Select(Join(Table("Subjects"), GroupList), p) },
 				{ "Workflows_Items", (p, s) => Select(Table("Workflows"), p) },
 			};
 			AddObjectPages();

@@ -10,7 +10,8 @@ namespace NorvovanServer
 {
 	/// <summary>
 	/// Conditions "[Field]=value" or "Field &lt;&gt; value" (also &lt;, &gt;, &lt;=, &gt;=), where a value is a
-	/// number, 'text' or N'text' ('' for a quote), joined by AND and OR, with parentheses.
+	/// number, 'text' or N'text' ('' for a quote), joined by AND and OR, with parentheses; also
+	/// "Field LIKE N'%text_'".
 	/// Numbers compare as numbers, text ignoring case. An empty expression matches every row.
 	/// </summary>
 	public class SearchExpression
@@ -114,7 +115,7 @@ namespace NorvovanServer
 				value = value.Substring(quote + 1, value.Length - quote - 2).Replace("''", "'");
 			}
 			int c = Compare(row.Get(field), value);
-			switch (op)
+			switch (op.ToUpperInvariant())
 			{
 				case "=": return c == 0;
 				case "<>": return c != 0;
@@ -122,6 +123,7 @@ namespace NorvovanServer
 				case ">": return c > 0;
 				case "<=": return c <= 0;
 				case ">=": return c >= 0;
+				case "LIKE": return Regex.IsMatch(row.Get(field), "^" + Regex.Escape(value).Replace("%", ".*").Replace("_", ".") + "$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 				default: throw new FormatException("Unknown operator " + op);
 			}
 		}
