@@ -3,7 +3,8 @@
 // in-memory store seeded from NorvovanData.xml beside it: the ICFilter session calls (Ticket,
 // ValidateEx, ValidateTargetUser, ClientInfo, Logout; ModuleCheck, the licence server, always
 // refuses), the TeamSystem sign-in service and Security_LoginEx, and the SOAP pages of the
-// selectors. Pages other than Security_LoginEx are refused without a session.
+// selectors (Subjects_Items rows also carry IdGroups, as ",10,11,", to search a group's members).
+// Pages other than Security_LoginEx are refused without a session.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -142,12 +142,13 @@ namespace BririTec.Tests
 		}
 
 		[Fact]
-		public void WorkflowSelector_OrdersAsAsked()
+		public void WorkflowSelector_FiltersAndOrdersAsAsked()
 		{
 			INorvovanWorkflowSelector selector = client.CreateNorvovanWorkflowSelector();
 			Assert.True(selector.GetAll().NoErrors);
 			Assert.Equal("Approvazione", selector.GetItem(0).WorkflowName);
 
+			selector.SearchExpression = "([IdStatusStart] >= 1) AND (WorkflowDescr <> N'Nessuno')";
 			selector.OrderBy = "[WorkflowName] DESC";
 			Assert.True(selector.GetPage(1).NoErrors);
 			Assert.Equal(4, selector.GetItem(0).IdStatusStart);
