@@ -47,9 +47,12 @@ namespace BririTec.NET
 			return (pos >= 0 && pos < itemList.Count) ? itemList[pos] : null;
 		}
 
+		/// <summary>
+		/// Top-level columns come first, then sub columns.
+		/// </summary>
 		public INorvovanViewCol GetItemById(int idAttr)
 		{
-			return itemList.Find(col => col.IdAttr == idAttr);
+			return itemList.Find(col => col.parentColumn == null && col.IdAttr == idAttr) ?? itemList.Find(col => col.IdAttr == idAttr);
 		}
 
 		public INorvovanViewCol GetItemByName(string attrName)
