@@ -30,8 +30,8 @@ namespace NorvovanServer
 			pages["Document_EditFile"] = DocumentEditFile;
 			pages["Documents_Items"] = (p, s) => Select(Documents(ObjectOf(p)).Where(d => d.Get("IdVersion") == d.Get("CurrentVersion")), p);
 			pages["Documents_GetVersion"] = (p, s) => Select(Documents(ObjectOf(p)), p);
-			pages["LinksTo_Items"] = (p, s) => Select(Join(Table("Links").Where(l => l.Get("IdObjectFrom") == ObjectOf(p).Get("IdObject")), LinkTarget), p);
-			pages["Object_GetPermissions"] = (p, s) => Select(Join(Table("Recipients").Where(r => r.Get("IdObject") == ObjectOf(p).Get("IdObject")), RecipientSubject), p);
+			pages["LinksTo_Items"] = (p, s) => { string id = ObjectOf(p).Get("IdObject"); return Select(Join(Table("Links").Where(l => l.Get("IdObjectFrom") == id), LinkTarget), p); };
+			pages["Object_GetPermissions"] = (p, s) => { string id = ObjectOf(p).Get("IdObject"); return Select(Join(Table("Recipients").Where(r => r.Get("IdObject") == id), RecipientSubject), p); };
 			pages["Subjects_Add"] = SubjectsAdd;
 			pages["Subject_Save"] = (p, s) => { SetSubject(RowById("Subjects", "IdSubject", int.Parse(Param(p, "IdSubject"))), p); return new XElement[0]; };
 			pages["Subjects_Delete"] = SubjectsDelete;
@@ -91,7 +91,11 @@ namespace NorvovanServer
 
 		private Row ObjectOf(Dictionary<string, XmlElement> parameters)
 		{
-			string idObject = Param(parameters, "IdObject");
+			return ObjectOf(Param(parameters, "IdObject"));
+		}
+
+		private Row ObjectOf(string idObject)
+		{
 			return Table("Objects").FirstOrDefault(o => o.Get("IdObject") == idObject) ?? Fail("Object not found: " + idObject);
 		}
 
@@ -299,11 +303,7 @@ namespace NorvovanServer
 		private IEnumerable<XElement> Upload(HttpListenerRequest request)
 		{
 			var query = request.QueryString;
-			var parameters = new Dictionary<string, XmlElement>();
-			var idObject = new XmlDocument().CreateElement("IdObject");
-			idObject.InnerText = query["IdObject"];
-			parameters["IdObject"] = idObject;
-			Row row = ObjectOf(parameters);
+			Row row = ObjectOf(query["IdObject"]);
 			byte[] data = FileData(request);
 
 			int idDoc = int.Parse(query["IdDoc"] ?? "0");
