@@ -98,14 +98,14 @@ namespace BririTec.Core
         public bool FlagClear { get { return flagClear; } }
         
         /// <summary>
-        /// Existing dictionaries are kept as they are, not emptied; only the clear flag is reset.
+        /// The clear flag and every pending add and remove are dropped.
         /// </summary>
         public void ResetUpdateInfo()
         {
             this.flagClear = false;
             
-            if (addDictionary == null) { this.addDictionary = new Dictionary<TKey, TValue>(); }
-            if(removeDictionary == null) { this.removeDictionary = new Dictionary<TKey, TValue>(); }
+            this.addDictionary = new Dictionary<TKey, TValue>();
+            this.removeDictionary = new Dictionary<TKey, TValue>();
         }
 
         /// <summary>

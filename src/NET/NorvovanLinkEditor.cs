@@ -68,7 +68,7 @@ namespace BririTec.NET
             linkListToAdd = "";
             linkListToRemove = "";
             XmlDocument document = new XmlDocument();
-            if (this.addDictionary.Count > 0)
+            if (this.addDictionary.Count > 0 || this.flagClear)
             {
                 document.LoadXml("<?xml version=\"1.0\" encoding=\"UTF-8\" ?><root/>");
                 XmlElement newChild = document.CreateElement("Vs");
@@ -100,7 +100,7 @@ namespace BririTec.NET
                     linkListToAdd = newChild.OuterXml;
                 }
             }
-            // Reached only when nothing was added or when not clearing.
+            // Reached only when not clearing.
             if (this.removeDictionary.Count > 0)
             {
                 document.LoadXml("<?xml version=\"1.0\" encoding=\"UTF-8\" ?><root/>");

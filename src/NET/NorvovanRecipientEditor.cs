@@ -48,7 +48,7 @@ namespace BririTec.NET
 
 			StringBuilder sb = new StringBuilder();
 
-			if (addDictionary.Count > 0)
+			if (addDictionary.Count > 0 || flagClear)
 			{
 				sb.Append("<Vs>");
 				for (n = 0; n < addDictionary.Count; n++)

@@ -64,6 +64,15 @@ namespace BririTec.Tests
 			Assert.True(norvovanObject.RecipientList.GetAdoRecordset(out recordset).NoErrors);
 			Assert.Equal(3, recordset.Fields["IdSubject"].Value);
 
+			maker.Reset();
+			maker.RecipientEditor.RemoveAllValues();
+			maker.LinkEditor.RemoveAllValues();
+			Assert.True(maker.UpdateObject(idObject).NoErrors);
+			Assert.True(norvovanObject.GetObjectLinks(idObject).NoErrors);
+			Assert.Equal(0, norvovanObject.LinkList.ItemCount);
+			Assert.True(norvovanObject.GetObjectRecipients(idObject).NoErrors);
+			Assert.Equal(0, norvovanObject.RecipientList.ItemCount);
+
 			INorvovanActionNotify notify = client.CreateNorvovanActionNotify();
 			notify.IdAction = 1;
 			bool executed;

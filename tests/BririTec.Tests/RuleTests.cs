@@ -63,7 +63,7 @@ namespace BririTec.Tests
 		}
 
 		[Fact]
-		public void MultivalueEditor_LaterEditOfAKeyWinsAndClearKeepsOnlyAdds()
+		public void MultivalueEditor_LaterEditOfAKeyWinsClearKeepsOnlyAddsAndResetDropsAll()
 		{
 			var editor = (NorvovanMultivalueEditor)client.CreateNorvovanMultivalueEditor();
 			editor.AddValue(4);
@@ -75,6 +75,11 @@ namespace BririTec.Tests
 			editor.ReplaceAllWithValues(new[] { 5, 5 });
 			Assert.Equal("5", editor.GetUpdateInfoString());
 			Assert.True(editor.FlagClear);
+
+			editor.AddValue(6);
+			editor.RemoveValue(8);
+			editor.ResetUpdateInfo();
+			Assert.Equal("0|0", editor.GetUpdateInfoString());
 		}
 
 		[Fact]
