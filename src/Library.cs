@@ -24,7 +24,7 @@ namespace BririTec {
             this.xmlNorvovanDataFormat.DocUrl_AntiCache = true;
 
             //
-            // Per evitare questo errore in caso di server con certificato non valido:
+            // Solo un certificato valido apre il canale: un server con certificato non valido dà l'errore
             //
             // Non è possibile creare un canale per la comunicazione perché è identificata come non protetta.
             //
@@ -33,7 +33,7 @@ namespace BririTec {
             // http://msdn.microsoft.com/en-us/library/system.net.security.remotecertificatevalidationcallback.aspx
             // http://connect.microsoft.com/VisualStudio/feedback/ViewFeedback.aspx?FeedbackID=575150&wa=wsignin1.0
             //
-            System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, cert, chain, error) => true;
+            System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, cert, chain, error) => error == System.Net.Security.SslPolicyErrors.None;
         }
 
         public static Library Instance {

@@ -142,6 +142,8 @@ namespace BririTec
     {
       if (disposing && (components != null))
         components.Dispose();
+      if (disposing)
+        this.browserControl.webBrowser.Dispose();
       base.Dispose(disposing);
     }
 

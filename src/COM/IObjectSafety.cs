@@ -7,7 +7,7 @@ namespace BririTec.COM
     /// Declaration of the standard IObjectSafety COM interface; the GUID must match the system one.
     /// </summary>
     [ComImport]
-	[Guid("6986897D-2266-48D0-8F74-E6ED7C9F60C2")]
+	[Guid("CB5BDC81-93C1-11CF-8F20-00805F2CD064")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IObjectSafety
 	{

@@ -1,5 +1,6 @@
 using Helpers;
 using System;
+using System.Globalization;
 using System.Xml;
 
 namespace BririTec.Core
@@ -19,9 +20,8 @@ namespace BririTec.Core
             this.idParent = XmlHelper.TryGetAttributeValue<Int32>(xmlNode, "IdParent", 0);
             this.idAttr = XmlHelper.TryGetAttributeValue<Int32>(xmlNode, "IdAttr", 0);
             this.idChild = XmlHelper.TryGetAttributeValue<Int32>(xmlNode, "IdChild", 0);
-            // Pos is read as an integer and widened to float, so fractional positions are not
-            // kept.
-            this.pos = XmlHelper.TryGetAttributeValue<Int32>(xmlNode, "Pos", 0);
+            // Pos may be fractional, read with a point as decimal separator.
+            float.TryParse(XmlHelper.TryGetAttributeValue(xmlNode, "Pos", ""), NumberStyles.Float, CultureInfo.InvariantCulture, out this.pos);
         }
     }
 }

@@ -174,6 +174,8 @@ namespace BririTec.Core
 				errDescription = "";
 				errSource = "";
 				icFilterValues.Clear();
+				text = "";
+				XmlDoc.RemoveAll();
 				fullUrl = request.RequestUri.ToString();
 				response = (HttpWebResponse) request.GetResponse();
 				// Cookies are stored before the body is read, so they are kept even if reading or
@@ -200,6 +202,10 @@ namespace BririTec.Core
 				catch
 				{
 					result.AddReturnCode(EnumNorvovanReturnCode.Error_ServerCommunicationRequestError, methodSignature, "?", "?");
+				}
+				if (ex.Response != null)
+				{
+					ex.Response.Close();
 				}
 				result.AddException(ex);
 				return result;
@@ -311,6 +317,7 @@ namespace BririTec.Core
 				errDescription = "";
 				errSource = "";
 				icFilterValues.Clear();
+				text = "";
 				fullUrl = request.RequestUri.ToString();
 				response = (HttpWebResponse)request.GetResponse();
 				norvovanContext.cookie.SetResponseCookie(response);
@@ -333,6 +340,10 @@ namespace BririTec.Core
 				catch
 				{
 					result.AddReturnCode(EnumNorvovanReturnCode.Error_ServerCommunicationRequestError, methodSignature, "?", "?");
+				}
+				if (ex.Response != null)
+				{
+					ex.Response.Close();
 				}
 				result.AddException(ex);
 				return result;

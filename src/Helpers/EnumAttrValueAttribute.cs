@@ -77,9 +77,9 @@ namespace Helpers
                     for (int i = 0; i < customAttributes.Length; i++)
                     {
                         EnumAttrValueAttribute valueAttribute = (EnumAttrValueAttribute) customAttributes[i];
-                        // Tags built with the params constructor have a null AttrValue, so Equals
-                        // throws and the whole search ends with defaultValue.
-                        if ((valueAttribute.AttrName == attrName) && valueAttribute.AttrValue.Equals(attrValue))
+                        // Tags built with the params constructor have a null AttrValue and never
+                        // match, so the search goes on to the next tag.
+                        if ((valueAttribute.AttrName == attrName) && valueAttribute.AttrValue != null && valueAttribute.AttrValue.Equals(attrValue))
                         {
                             return local;
                         }
@@ -121,11 +121,11 @@ namespace Helpers
         }
 
         /// <summary>
-        /// cacheEnable is not passed on; the call always uses true.
+        /// Gets the value of the unnamed tag on enumItem.
         /// </summary>
         public static V GetValue<T, V>(T enumItem, V defaultValue, bool cacheEnable = true)
         {
-            return GetValue<T, V>(enumItem, "", defaultValue, true);
+            return GetValue<T, V>(enumItem, "", defaultValue, cacheEnable);
         }
 
         /// <summary>

@@ -47,7 +47,7 @@ namespace Helpers
 			}
 		}
 
-		public string SetLanguageDictionary(CultureInfoIetfLanguageTagConverter cultureInfo)
+		public string SetLanguageDictionary(CultureInfo cultureInfo)
 		{
 			return SetLanguageDictionary(cultureInfo.ToString());
 		}
@@ -132,9 +132,7 @@ namespace Helpers
 			if (languageName == null)
 				languageName = languageId;
 
-			// This reads the LanguageId key, not an application-name key, so applicationName
-			// equals languageId whenever that resource exists.
-			applicationName = (string)System.Windows.Application.Current.TryFindResource(LibraryKeyPrefix + "LanguageId");
+			applicationName = (string)System.Windows.Application.Current.TryFindResource(LibraryKeyPrefix + "ApplicationName");
 			if (applicationName == null)
 				applicationName = Assembly.GetExecutingAssembly().FullName;
 

@@ -6,14 +6,14 @@ namespace Helpers
     internal static class ParseHelper
     {
         /// <summary>
-        /// Despite its name this overload parses a date with invariant number formatting. Failure
+        /// Despite its name this overload parses a date with the invariant culture. Failure
         /// gives defaultValue, which is null by default.
         /// </summary>
         public static DateTime? TryParseInt(string str, DateTime? defaultValue = new DateTime?())
         {
             try
             {
-                return new DateTime?(DateTime.Parse(str, (IFormatProvider) CultureInfo.InvariantCulture.NumberFormat));
+                return new DateTime?(DateTime.Parse(str, (IFormatProvider) CultureInfo.InvariantCulture));
             }
             catch
             {
@@ -75,8 +75,8 @@ namespace Helpers
         {
             try
             {
-                bool? nullable = new bool?(TryParseInt(str, 0) != 0);
-                return nullable;
+                int? number = TryParseInt(str, new int?());
+                return number.HasValue ? new bool?(number.Value != 0) : defaultValue;
             }
             catch
             {

@@ -120,7 +120,7 @@ namespace Helpers
                         case ParserStatus.GetBlockComment:
                             BalanceCount = 1;
                             I = P + 1;
-                            J = P + 1;
+                            J = P + 2;
                             while (R == 0)
                             {
                                 if (I >= 0)
@@ -198,7 +198,7 @@ namespace Helpers
                             {
                                 Buffer = expression.Substring(P, I + 1 - P);
                                 Result.TokenList.Add(Buffer);
-                                Result.BlockComments.Add(Buffer);
+                                Result.StringLiterals.Add(Buffer);
                                 P = I + 1;
                                 Status = ParserStatus.FindNextToken;
                             }
@@ -344,7 +344,7 @@ namespace Helpers
                             else
                             {
                                 Result.TokenList.Add(Buffer);
-                                Result.BlockComments.Add(Buffer);
+                                Result.Names.Add(Buffer);
                                 Status = ParserStatus.FindNextToken;
                             }
                             break;

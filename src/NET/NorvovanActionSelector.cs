@@ -31,8 +31,7 @@ namespace BririTec.NET
         public int SelectIdObject { get; set; }
 
         /// <summary>
-        /// A full reset clears the workflow and status filters but keeps SelectIdObject, so GetPage
-        /// still queries one object's actions until SelectIdObject is set to 0.
+        /// A full reset also clears the object, workflow and status filters.
         /// </summary>
         public override void Reset(bool fullReset)
         {
@@ -51,6 +50,7 @@ namespace BririTec.NET
                 this.SelectIdWorkflow = 0;
                 this.SelectIdStatusFrom = 0;
                 this.SelectIdStatusTo = 0;
+                this.SelectIdObject = 0;
             }
         }
 

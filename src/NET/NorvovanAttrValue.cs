@@ -636,8 +636,8 @@ namespace BririTec.NET
                         switch (t.Name)
                         {
                             case "String":
-                                // A point is a decimal separator
-                                dDateTime = DateTime.Parse((string)value, CultureInfo.InvariantCulture.NumberFormat, System.Globalization.DateTimeStyles.AssumeLocal);
+                                // Invariant date format, whatever the regional settings
+                                dDateTime = DateTime.Parse((string)value, CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeLocal);
                                 break;
                             default:
                                 dDateTime = Convert.ToDateTime(value);

@@ -62,7 +62,7 @@ namespace BririTec.NET
                 if (queryString != "") { queryString += "&"; }
                 name = this.fieldList.Keys[i];
                 value = this.fieldList[i];
-                queryString += System.Uri.EscapeUriString(name) + "=" + System.Uri.EscapeUriString(value);            
+                queryString += System.Uri.EscapeDataString(name) + "=" + System.Uri.EscapeDataString(value);            
             }
 
             // --- Extended Search Expression ---
@@ -70,7 +70,7 @@ namespace BririTec.NET
             if (String.IsNullOrWhiteSpace(searchExpr) == false) 
             {
                 if (queryString != "") { queryString += "&"; }
-                queryString += ("search={" + System.Uri.EscapeUriString(searchExpr) + "}");                
+                queryString += ("search={" + System.Uri.EscapeDataString(searchExpr) + "}");                
             }
             // --- Fragment ---
             if (String.IsNullOrWhiteSpace(this.Fragment) == false) 

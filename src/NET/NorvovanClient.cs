@@ -352,6 +352,7 @@ namespace BririTec.NET
 					}
 					return result;
 				}
+				result.AddReturnCode(COM.EnumNorvovanReturnCode.Error_UserNotAuthenticated, funcSignature, new object[] { "norvovanBaseUrl" });
 			}
 			catch (Exception e)
 			{
@@ -1590,14 +1591,14 @@ namespace BririTec.NET
 							return result;
 						}
 						bFileOpen = true;
-						int timeoutMs;
+						long timeoutMs;
 						if (attemptCount == 0)
-							timeoutMs = ((int)fileLength / 10) + 20000;
+							timeoutMs = (fileLength / 10) + 20000;
 						else
-							timeoutMs = ((int)fileLength) + 30000;
+							timeoutMs = fileLength + 30000;
 						if (timeoutMs > 24 * 3600 * 1000)
 							timeoutMs = 24 * 3600 * 1000;
-						req.Timeout = timeoutMs;
+						req.Timeout = (int)timeoutMs;
 						using (var uploadStream = req.GetRequestStream())
 						{
 

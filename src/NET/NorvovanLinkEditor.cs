@@ -75,14 +75,14 @@ namespace BririTec.NET
                 for (int i = 0; i < this.addDictionary.Count; i++)
                 {
                     INorvovanLink link = this.addDictionary[this.addDictionary.Keys.ElementAt<string>(i)];
-                    // Entries with neither a target object nor a URL are dropped. Url must not be
-                    // null here, because ToString is called on it below.
+                    // Entries with neither a target object nor a URL are dropped. A null Url is
+                    // sent as "".
                     if ((link.IdObjectTo != 0) || !string.IsNullOrWhiteSpace(link.Url))
                     {
                         string str = string.IsNullOrWhiteSpace(link.LinkDescr) ? "" : link.LinkDescr.ToString();
                         XmlElement element2 = document.CreateElement("V");
                         element2.SetAttribute("o", link.IdObjectTo.ToString());
-                        element2.SetAttribute("u", link.Url.ToString());
+                        element2.SetAttribute("u", link.Url ?? "");
                         element2.SetAttribute("f", link.IdDoc.ToString());
                         element2.SetAttribute("d", str);
                         newChild.AppendChild(element2);

@@ -144,9 +144,8 @@ namespace BririTec.NET
                     // A missing flag counts as set, because the fallback value is "1".
                     bool itemRequired = (XmlHelper.TryGetAttributeValue(xmlAttr, "Required", "1") == "1");
                     bool itemReadOnly = (XmlHelper.TryGetAttributeValue(xmlAttr, "ReadOnly", "1") == "1");
-                    // hidden is read from the ReadOnly attribute, so it always matches
-                    // itemReadOnly.
-                    bool itemHidden = (XmlHelper.TryGetAttributeValue(xmlAttr, "ReadOnly", "1") == "1");
+                    // A missing Hidden flag leaves the attribute shown.
+                    bool itemHidden = (XmlHelper.TryGetAttributeValue(xmlAttr, "Hidden", "0") == "1");
                     EnumNorvovanHtmlDataFormat itemHTML = EnumHelper.TryParseAttribute<EnumNorvovanHtmlDataFormat>(XmlHelper.TryGetAttributeValue(xmlAttr, "HTML", ""), BririTec.COM.EnumNorvovanHtmlDataFormat.Unknown);
                     String itemHTMLSize = XmlHelper.TryGetAttributeValue(xmlAttr, "Size", (string)null);
                     

@@ -261,7 +261,9 @@ namespace BririTec.NET
 
         public void ClearUploadList()
         {
-            this.uploadList.Clear();
+            // Like the other changes to the list, ignored during an upload.
+            if (this.UploadPending == false)
+                this.uploadList.Clear();
         }
         
         /// <summary>
@@ -1067,7 +1069,7 @@ namespace BririTec.NET
                 // Check if file exists
                 if (File.Exists(uploadItem.FilePath) == false)
                 {
-                    result.AddReturnCode(EnumNorvovanReturnCode.Error_FileNotFound, uploadItem.FilePath);
+                    result.AddReturnCode(EnumNorvovanReturnCode.Error_FileNotFound, functionName, uploadItem.FilePath);
                     goto outFunction;
                 }
 

@@ -427,8 +427,16 @@ namespace BririTec.NET
                                             // Values come from the first child only. With no
                                             // children, norvovanObjectView is null and the whole
                                             // sub view is skipped by the catch.
-                                            NorvovanAttrValue norvovanAttrValue = (NorvovanAttrValue)norvovanObjectView.GetAttrValue(originalSubCol);
-                                            norvovanAttrValue.columnName = originalSubCol.columnName = columnName;
+                                            NorvovanAttrValue norvovanAttrValue;
+                                            try
+                                            {
+                                                norvovanAttrValue = (NorvovanAttrValue)norvovanObjectView.GetAttrValue(originalSubCol);
+                                            }
+                                            finally
+                                            {
+                                                originalSubCol.columnName = columnName;
+                                            }
+                                            norvovanAttrValue.columnName = columnName;
 
                                             objectView.attrValueList.itemDictionary[subCol.ColumnName] = norvovanAttrValue;
                                         }

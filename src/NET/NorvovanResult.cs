@@ -326,9 +326,12 @@ namespace BririTec.NET
             }
             catch (Exception excpt)
             {
-                // A failure here re-enters AddReturnCode, so a label lookup that always throws
-                // would recurse without end.
-                this.AddReturnCode(COM.EnumNorvovanReturnCode.Exception, "BririTec.NorvovanResult.AddReturnCode()");
+                // The label could not be read: the code is filed under its name, with the
+                // exception.
+                if ((int)returnCode >= 20000)
+                    this.AddError(returnCode.ToString(), source, (int)returnCode);
+                else
+                    this.AddWarning(returnCode.ToString(), source, (int)returnCode);
                 this.AddException(excpt);
             }
         }

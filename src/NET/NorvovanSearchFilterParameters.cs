@@ -80,7 +80,7 @@ namespace BririTec.NET
 			}
 			else if (!string.IsNullOrWhiteSpace(SelectFilterName))
 			{
-				searchExpression += ("FilterName:\"" + SelectFilterName + "\"");
+				searchExpression += ("FilterName:\"" + Escape(SelectFilterName) + "\"");
 			}
 
 			for (int n = 0; n < valueList.Count; n++)
@@ -90,15 +90,23 @@ namespace BririTec.NET
 				string[] values = valueList[key];
 				if(values.Length == 2)
 				{
-					searchExpression += ("\"" + key + "\":{range:[\"" + values[0] + "\"" + ",\"" + values[1] + "\"]" + "}");
+					searchExpression += ("\"" + Escape(key) + "\":{range:[\"" + Escape(values[0]) + "\"" + ",\"" + Escape(values[1]) + "\"]" + "}");
 				}
 				else
 				{
-					searchExpression += ("\"" + key + "\":\"" + values[0] + "\"");
+					searchExpression += ("\"" + Escape(key) + "\":\"" + Escape(values[0]) + "\"");
 				}
 			}
 
 			return searchExpression;
+		}
+
+		/// <summary>
+		/// A backslash or a quote inside a quoted text is preceded by a backslash.
+		/// </summary>
+		private static string Escape(string text)
+		{
+			return (text ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"");
 		}
 	}
 }

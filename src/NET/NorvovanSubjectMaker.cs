@@ -59,6 +59,11 @@ namespace BririTec.NET
 
 			try
 			{
+				if (idSubject <= 0 && string.IsNullOrWhiteSpace(subject))
+				{
+					norvovanResult.AddReturnCode(COM.EnumNorvovanReturnCode.Error_RequiredParameter, SOURCE, "idSubject");
+					return norvovanResult;
+				}
 				COM.INorvovanSubjectSelector subjSelector = norvovanClient.CreateNorvovanSubjectSelector();
 
 				// search condition
@@ -210,6 +215,7 @@ namespace BririTec.NET
 					norvovanResult = (NorvovanResult)subjMaker.GetSubject(idSubject, subject);
 					if (norvovanResult.HasErrors) return norvovanResult;
 					n = subjMaker.IdSubject;
+					if (n <= 0) { norvovanResult.AddReturnCode(COM.EnumNorvovanReturnCode.Error_DataNotFound, SOURCE); return norvovanResult; }
 				}
 
 				// setup request
@@ -247,6 +253,7 @@ namespace BririTec.NET
 					norvovanResult = (NorvovanResult)subjMaker.GetSubject(idSubject, subject);
 					if (norvovanResult.HasErrors) return norvovanResult;
 					n = subjMaker.IdSubject;
+					if (n <= 0) { norvovanResult.AddReturnCode(COM.EnumNorvovanReturnCode.Error_DataNotFound, SOURCE); return norvovanResult; }
 				}
 
 				// setup request
@@ -284,6 +291,7 @@ namespace BririTec.NET
 					norvovanResult = (NorvovanResult)subjMaker.GetSubject(idSubject, subject);
 					if (norvovanResult.HasErrors) return norvovanResult;
 					n = subjMaker.IdSubject;
+					if (n <= 0) { norvovanResult.AddReturnCode(COM.EnumNorvovanReturnCode.Error_DataNotFound, SOURCE); return norvovanResult; }
 				}
 
 				// setup request
@@ -321,6 +329,7 @@ namespace BririTec.NET
 					norvovanResult = (NorvovanResult)subjMaker.GetSubject(idSubject, subject);
 					if (norvovanResult.HasErrors) return norvovanResult;
 					n = subjMaker.IdSubject;
+					if (n <= 0) { norvovanResult.AddReturnCode(COM.EnumNorvovanReturnCode.Error_DataNotFound, SOURCE); return norvovanResult; }
 				}
 
 				// setup request
@@ -361,6 +370,7 @@ namespace BririTec.NET
 				string sSubject;
 				int sFlagSubject;
 				norvovanResult = (NorvovanResult)norvovanClient.CheckCurrentUser(out sIdUser, out sSubject, out n, out n1, out sFlagSubject);
+				if (norvovanResult.HasErrors) return norvovanResult;
 				string sOldSubj = sSubject.ToLower();
 
 				// prepare for crypted password
@@ -415,8 +425,10 @@ namespace BririTec.NET
 
 				// get sSubject <-- idSubject
 				NorvovanSubjectMaker subjMaker = new NorvovanSubjectMaker(this.norvovanContext, this.norvovanClient);
-				subjMaker.GetSubject(idSubject, subject);
+				norvovanResult = (NorvovanResult)subjMaker.GetSubject(idSubject, subject);
+				if (norvovanResult.HasErrors) return norvovanResult;
 				idSubject = subjMaker.IdSubject;
+				if (idSubject <= 0) { norvovanResult.AddReturnCode(COM.EnumNorvovanReturnCode.Error_DataNotFound, SOURCE); return norvovanResult; }
 				string sSubject = subjMaker.Subject.ToLower();
 
 				// setup request
@@ -427,10 +439,11 @@ namespace BririTec.NET
 				string sSubjectCurrentUser;
 				int sFlagSubject;
 				norvovanResult = (NorvovanResult)norvovanClient.CheckCurrentUser(out sIdUser, out sSubjectCurrentUser, out n, out n1, out sFlagSubject);
+				if (norvovanResult.HasErrors) return norvovanResult;
 
 				// prepare for crypted password
 				norvovanRequest.SetParameter("Ticket", n1);
-				n2 = (sSubjectCurrentUser + sAdminPwd);
+				n2 = (sSubjectCurrentUser.ToLower() + sAdminPwd);
 				n2 = NorvovanUtility.HashingSha1(n2);
 				n5 = n2.Substring(8, 16);
 				n6 = n2.Substring(24, 16);

@@ -100,7 +100,8 @@ namespace BririTec.NET
 		{
 			try
 			{
-				return decoratedFileName.Substring(decoratedFileName.IndexOf(')') + 2);
+				int closing = decoratedFileName.IndexOf(')');
+				return closing < 0 ? decoratedFileName : decoratedFileName.Substring(closing + 2);
 			}
 			catch
 			{
@@ -180,6 +181,8 @@ namespace BririTec.NET
 			{
 				sb.Append(@"\u");
 				sb.AppendFormat(string.Format("{0:x}", char.ConvertToUtf32(str, i)).PadLeft(4,'0'));
+				if (char.IsSurrogatePair(str, i))
+					i++;
 			}
 			string s = sb.ToString().ToLower();
 
@@ -195,7 +198,7 @@ namespace BririTec.NET
 				{
  					sb.Append(char.ConvertFromUtf32(int.Parse(uc, NumberStyles.AllowHexSpecifier)));
 				}
-				return sb.ToString().ToLower();
+				return sb.ToString();
 			}
 			catch (Exception)
 			{
@@ -264,8 +267,10 @@ namespace BririTec.NET
 			}
 			else if (bytes.Length > 20)
 			{
-				key = new byte[20];
-				Array.Copy(bytes, key, 20);
+				// Completed to 24 bytes with spaces, as a short key is to 16.
+				bytes = Encoding.UTF8.GetBytes(desKey + "    ");
+				key = new byte[24];
+				Array.Copy(bytes, key, 24);
 			}
 			else if (bytes.Length > 16)
 			{

@@ -46,7 +46,7 @@ namespace BririTec.WPF
         public string CurrentUrl
         {
             get { 
-                return webBrowser.Source.ToString();
+                return webBrowser.Source == null ? "" : webBrowser.Source.ToString();
             }
         }
 
@@ -238,7 +238,8 @@ namespace BririTec.WPF
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            webBrowser.Dispose();
+            // The browser is kept, so that a later Loaded can show pages again; the host control
+            // releases it when it is disposed.
         }
 
 

@@ -38,7 +38,7 @@ namespace BririTec.Tests
 			maker.IdStatus = 1;
 			INorvovanLink link = client.CreateNorvovanLink();
 			link.IdObjectTo = target;
-			link.Url = "";
+			link.Url = null;
 			link.LinkDescr = "Contratto collegato";
 			maker.LinkEditor.AddValue(link);
 			INorvovanRecipient recipient = client.CreateNorvovanRecipient();
@@ -82,6 +82,9 @@ namespace BririTec.Tests
 			actions.SelectIdObject = idObject;
 			Assert.True(actions.GetAll().NoErrors);
 			Assert.Equal(new[] { "Approva", "Respingi" }, new[] { actions.GetItem(0).ActionName, actions.GetItem(1).ActionName });
+			actions.Reset(true);
+			Assert.True(actions.GetAll().NoErrors);
+			Assert.Equal(4, actions.ItemCount);
 			Assert.True(maker.SendNotify(idObject).NoErrors);
 
 			Assert.True(maker.DeleteObject(idObject).NoErrors);
@@ -201,6 +204,7 @@ namespace BririTec.Tests
 			Assert.True(loaded.GetSubject(0, "luca").NoErrors);
 			Assert.Equal(user.IdSubject, loaded.IdSubject);
 			Assert.Equal("luca.verdi@norvovan.local", loaded.Email);
+			Assert.True(admin.CreateNorvovanSubjectMaker().GetSubject(0, "").HasErrors);
 
 			Assert.True(group.AddMember(0, "luca").NoErrors);
 			Assert.True(user.InsertInto(10).NoErrors);
@@ -230,6 +234,8 @@ namespace BririTec.Tests
 			user.FlagSubject = EnumNorvovanFlagSubject.User;
 			Assert.True(user.CreateSubject().NoErrors);
 
+			Assert.Equal((int)EnumNorvovanReturnCode.Error_DataNotFound,
+				admin.CreateNorvovanSubjectMaker().ResetPassword("Admin.2026", 0, "nessuno", "Primo.1").GetError(0).Number);
 			Assert.True(admin.CreateNorvovanSubjectMaker().ResetPassword("Admin.2026", user.IdSubject, "", "Primo.1").NoErrors);
 			TestClient giulia = TestServer.LoggedIn("giulia", "Primo.1");
 			Assert.True(giulia.CreateNorvovanSubjectMaker().ChangePassword("Primo.1", "Secondo.2").NoErrors);
@@ -244,14 +250,17 @@ namespace BririTec.Tests
 			INorvovanBrowserQueryString query = client.CreateNorvovanBrowserQueryString();
 			query.SetField("IdObject", "12");
 			query.SetField("Mode", "view");
+			query.SetField("Title", "R&D=1 #2");
 			query.SearchFilterParameters.SelectIdFilter = 3;
 			query.SearchFilterParameters.SetValueRange("Anno", "2024", "2026");
+			query.SearchFilterParameters.SetValue("Reparto", "R&D #2");
 			query.Fragment = "#documenti";
 
 			string url = query.GetUrl("/norvovan/system/Object_View.asp");
-			Assert.StartsWith(TestServer.Url + "/norvovan/system/Object_View.asp?IdObject=12&Mode=view&search={", url);
-			Assert.Contains(Uri.EscapeUriString("IdFilter:3"), url);
-			Assert.Contains(Uri.EscapeUriString("\"Anno\":{range:[\"2024\",\"2026\"]}"), url);
+			Assert.StartsWith(TestServer.Url + "/norvovan/system/Object_View.asp?IdObject=12&Mode=view&Title=R%26D%3D1%20%232&search={", url);
+			Assert.Contains(Uri.EscapeDataString("IdFilter:3"), url);
+			Assert.Contains(Uri.EscapeDataString("\"Anno\":{range:[\"2024\",\"2026\"]}"), url);
+			Assert.Contains("%22Reparto%22%3A%22R%26D%20%232%22", url);
 			Assert.EndsWith("}#documenti", url);
 		}
 	}

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net;
 using System.Threading;
 using System.Xml;
@@ -35,8 +36,10 @@ namespace BririTec.Tests
 		{
 			Assert.Equal("A9993E364706816ABA3E25717850C26C9CD0D89D", NorvovanUtility.HashingSha1("abc"));
 			Assert.Equal(@"\u004d\u00e8", NorvovanUtility.EncodeUCN("Mè"));
-			Assert.Equal("mè", NorvovanUtility.DecodeUNC(@"\u004d\u00e8"));
+			Assert.Equal("Mè", NorvovanUtility.DecodeUNC(@"\u004d\u00e8"));
 			Assert.Equal("plain", NorvovanUtility.DecodeUNC("plain"));
+			string key = "Chiave di 24 caratteri.";
+			Assert.Equal("Fattura 12", NorvovanUtility.Decrypt(NorvovanUtility.Encrypt("Fattura 12", key), key));
 		}
 
 		[Fact]
@@ -194,6 +197,18 @@ namespace BririTec.Tests
 			Assert.Equal(2026, values.GetItemById(5).ToInt32(0, new NorvovanDataFormat()));
 			Assert.Equal("title", values.GetItemById(0).ColumnName);
 			Assert.Null(values.GetItemById(4));
+
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("it-IT");
+			try
+			{
+				Assert.True(values.SetAttrValue("datetime_7", "05/13/2026 10:30:00", EnumNorvovanDataType.DateTimeType, new NorvovanDataFormat()).NoErrors);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+			Assert.Equal(new DateTime(2026, 5, 13, 10, 30, 0), values.GetItemById(7).ToDateTime(new NorvovanDataFormat()));
 		}
 	}
 }

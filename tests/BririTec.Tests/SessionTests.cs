@@ -17,6 +17,10 @@ namespace BririTec.Tests
 			Assert.Equal(TestServer.Url, client.NorvovanBaseUrl);
 			Assert.Equal("IcFilterSession0p" + port, ((NorvovanClient)client).IcFilterSessionCookieName);
 			Assert.Equal("NorvovanTicketp" + port, ((NorvovanClient)client).LicenseTicketCookieName);
+
+			INorvovanResult result = new NorvovanContext().GetNorvovanClient(" ", out client);
+			Assert.Equal((int)EnumNorvovanReturnCode.Error_UnspecifiedNorvovanBaseUrl, result.GetError(0).Number);
+			Assert.Null(client);
 		}
 
 		[Fact]
