@@ -52,6 +52,17 @@ namespace BririTec.Tests
 		}
 
 		[Fact]
+		public void TSqlParser_FilesEachTokenUnderItsKind()
+		{
+			TSqlParserResult result = TSqlParser.Parse("[Subject] = N'mario' /* utente */");
+
+			Assert.Equal(TSqlParserResult.EnumReturnCode.Ok, result.ReturnCode);
+			Assert.Equal(new[] { "[Subject]" }, result.Names);
+			Assert.Equal(new[] { "N'mario'" }, result.StringLiterals);
+			Assert.Equal(new[] { "/* utente */" }, result.BlockComments);
+		}
+
+		[Fact]
 		public void XmlHelper_GenericReadFallsBackOnMissingOrInvalidValues()
 		{
 			var doc = new XmlDocument();
