@@ -190,7 +190,7 @@ namespace BririTec.NET
                         
                         // Attribute names are matched case-insensitively, and unknown attributes
                         // are ignored.
-                        switch (attrName.ToLower())
+                        switch (attrName.ToLowerInvariant())
                         {
                             case "idaction":
                                 item.idAction = int.Parse(attrValue);

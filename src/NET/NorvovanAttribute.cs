@@ -63,7 +63,7 @@ namespace BririTec.NET
 				attrName = node.Attributes[i].Name;
 				attrValue = node.Attributes[i].Value;
 				// Attribute names are matched case-insensitively. Unknown names are ignored.
-				switch (attrName.ToLower())
+				switch (attrName.ToLowerInvariant())
 				{
 					case "idattr":
 						// int.Parse throws on an empty or non-numeric value, and that aborts the

@@ -149,7 +149,7 @@ namespace BririTec.NET
 						var attrName = node.Attributes[j].Name;
 						var attrValue = node.Attributes[j].Value;
 
-						switch(attrName.ToLower())
+						switch(attrName.ToLowerInvariant())
 						{
 							case "idclass":
 								// A non-numeric value throws and aborts the loop. Rows already

@@ -211,7 +211,7 @@ namespace BririTec.NET
 
                             // Attribute names are matched case-insensitively; unknown attributes
                             // are ignored, and a non-numeric id throws.
-                            switch (attrName.ToLower())
+                            switch (attrName.ToLowerInvariant())
                             {
                                 case "idattr":
                                     norvovanEnum.idAttr = Int32.Parse(valueStr);

@@ -173,7 +173,7 @@ namespace BririTec.NET
                     string attrName = xmlObject.Attributes[i].Name;
                     string attrValue = xmlObject.Attributes[i].Value;
 
-                    switch (attrName.ToLower())
+                    switch (attrName.ToLowerInvariant())
                     {
                         case "idobject":
                             this.idObject = Int32.Parse(attrValue);

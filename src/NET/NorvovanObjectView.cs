@@ -140,7 +140,7 @@ namespace BririTec.NET
 
                 // Matching ignores case, so "IdObject" and "idobject" both select the fixed field.
                 // Unknown names keep the column's own type with null values.
-                switch (attrValue.columnName.ToLower())
+                switch (attrValue.columnName.ToLowerInvariant())
                 {
                     case "idobject":
                         attrValue.originalValue = attrValue.parsedValue = this.IdObject;
@@ -469,7 +469,7 @@ namespace BririTec.NET
                 string attrName = node.Attributes[i].Name;
                 string attrValue = node.Attributes[i].Value;
 
-                switch (attrName.ToLower())
+                switch (attrName.ToLowerInvariant())
                 {
                     case "idobject":
                         // A malformed number throws out of parseXml; there is no local catch.

@@ -170,7 +170,7 @@ namespace BririTec.NET
                         string attrValue = node.Attributes[j].Value;
 
                         // Matching ignores case; unknown attributes are ignored.
-                        switch (attrName.ToLower())
+                        switch (attrName.ToLowerInvariant())
                         {
                             case "idstatus":
                                 itemElement.idStatus = Int32.Parse(attrValue);

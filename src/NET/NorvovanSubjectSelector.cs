@@ -161,7 +161,7 @@ namespace BririTec.NET {
 
 						// Attribute names are matched case-insensitively. Unknown attributes are
 						// ignored, and absent ones leave the subject's defaults.
-						switch (sAttribName.ToLower()) {
+						switch (sAttribName.ToLowerInvariant()) {
 							case "idsubject":
 								subject.idSubject=int.Parse(sAttribValue);
 							break;

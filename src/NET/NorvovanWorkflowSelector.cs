@@ -146,7 +146,7 @@ namespace BririTec.NET
                         string _attrValue = _rowNode.Attributes[j].Value;
                         // Attribute names match without regard to case. Unknown attributes are
                         // ignored, and absent ones leave the field at its default.
-                        switch (_attrName.ToLower())
+                        switch (_attrName.ToLowerInvariant())
                         {
                             case "idworkflow":
                                 // A non-numeric id throws, and the items already added stay in
